@@ -43,9 +43,12 @@ namespace EncoderDecoder
         {
             isOpen = true;
             log.Info("Websocket Connection Opened");
+            MMConnectionStateChanged?.Invoke(true);
         }
         public void OnClose(Object sender, CloseEventArgs e)
         {
+            isOpen = false;
+            MMConnectionStateChanged?.Invoke(false);
             log.Info("Websocket Connection Closed:");
             log.Info(" > Reason: " + e.Reason);
             log.Info(" > Code: " + e.Code);

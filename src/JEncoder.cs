@@ -1,0 +1,10 @@
+namespace EncoderDecoder
+{
+    public class JEncoder
+    {
+        public string Encode(Requests.IBaseRequest requestObject)
+        {
+            return requestObject.Encode();
+        }
+    }
+}

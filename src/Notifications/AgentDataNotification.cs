@@ -1,0 +1,6 @@
+namespace EncoderDecoder.Notifications
+{
+    public class AgentDataNotification : BaseNotification
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace EncoderDecoder.Requests
+{
+    public abstract class BaseRequest : IBaseRequest
+    {
+        public abstract string Encode();
+    }
+}

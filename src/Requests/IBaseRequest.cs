@@ -1,0 +1,7 @@
+namespace EncoderDecoder.Requests
+{
+    public interface IBaseRequest
+    {
+        string Encode();
+    }
+}
