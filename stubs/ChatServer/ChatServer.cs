@@ -24,7 +24,11 @@ namespace ChatServer
             server.SslConfiguration.ServerCertificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(
                 System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "localhost.pfx"), "");
             server.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
-            server.AddWebSocketService("/", () => new ChatServer { _chats = chats, _openChats = openChats });
+            server.AddWebSocketService<ChatServer>("/", behavior =>
+            {
+                behavior._chats = chats;
+                behavior._openChats = openChats;
+            });
             server.Start();
             return server;
         }
