@@ -34,8 +34,7 @@ namespace EncoderDecoder
             ws.OnError += new EventHandler<ErrorEventArgs>(OnError);
             ws.OnClose += new EventHandler<CloseEventArgs>(OnClose);
             ws.ConnectAsync();
-            TimeSpan ts = new TimeSpan(0, 0, 2);
-            ws.WaitTime = ts;
+            ws.WaitTime = new TimeSpan(0, 0, 2);
            
             wsockEvent = new WsockEvent();
         }
@@ -158,9 +157,7 @@ namespace EncoderDecoder
 
         public static bool CheckConnectionAlive()
         {
-            bool connectionAlive = false;
-            connectionAlive = ws.Ping();
-            return connectionAlive;
+            return ws.Ping();
         }
 
         public void StartWebsocketStatusTimedWork()
