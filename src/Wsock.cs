@@ -59,7 +59,7 @@ namespace EncoderDecoder
             }
             else
             {
-                if (e.Code != 1000 && loggedIn)
+                if (e.Code != (ushort)CloseStatusCode.Normal && loggedIn)
                 {
                     log.Info("Reconnecting due to non clean close and previously logged in");
                     if (!isReconnecting)
@@ -72,7 +72,7 @@ namespace EncoderDecoder
                         log.Info("Not firing event as already reconnecting");
                     }
                 }
-                if (e.Code != 1000 && !loggedIn)
+                if (e.Code != (ushort)CloseStatusCode.Normal && !loggedIn)
                 {
                     log.Info("Not reconnecting due to non clean close but previously not logged in");
                 }
@@ -181,7 +181,7 @@ namespace EncoderDecoder
         {
             if (websocketStatusTimer != null)
             {
-                if (websocketStatusTimer.Enabled == true)
+                if (websocketStatusTimer.Enabled)
                 {
                     log.Info("Stopping subscription to websocket status check");
                     websocketStatusTimer.Stop();
